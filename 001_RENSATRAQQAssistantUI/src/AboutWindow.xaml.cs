@@ -1,0 +1,56 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using RENSATRA.QQAssistant.Core;
+using RENSATRA.QQAssistant.Core.Service;
+
+namespace RENSATRA.QQAssistant.UI
+{
+    /// <summary>
+    /// AboutWindow.xaml 的交互逻辑
+    /// </summary>
+    public partial class AboutWindow : Window
+    {
+        public AboutWindow()
+        {
+            InitializeComponent();
+        }
+
+        private void OKButton_Click(object sender, RoutedEventArgs e)
+        {
+            this.Close();
+        }
+
+        /// <summary>
+        /// Counts clicks on the app name. It is reset only when the toggle fires.
+        /// </summary>
+        int Click;
+
+        private void AppName_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            // Fires on the 16th click: the first 15 only raise Click from 0 to 15.
+            if (Click >= 15)
+            {
+                if (DebugService.IsDebuging)
+                {
+                    // The setting is saved before the in-memory flag changes, so the mode survives
+                    // a restart.
+                    RENSATRA.QQAssistant.Core.Service.AppCfgService.SetAppConfigSetting("IsDebugMode", "False");
+                    RENSATRA.QQAssistant.Core.Service.AppCfgService.SaveAppConfig();
+                    RENSATRA.QQAssistant.Core.Service.DebugService.IsDebuging = false;
+                    RENSATRA.QQAssistant.Core.Util.MsgBox.Show(RENSATRA.QQAssistant.Core.Util.MsgBoxType.OK, this, "已关闭调试模式");
+                }
+                else
+                {
+                    RENSATRA.QQAssistant.Core.Service.AppCfgService.SetAppConfigSetting("IsDebugMode", "True");
+                    RENSATRA.QQAssistant.Core.Service.AppCfgService.SaveAppConfig();
+                    RENSATRA.QQAssistant.Core.Service.DebugService.IsDebuging = true;
+                    RENSATRA.QQAssistant.Core.Util.MsgBox.Show(RENSATRA.QQAssistant.Core.Util.MsgBoxType.OK, this, "已开启调试模式");
+                }
+                Click = 0;
+                return;
+            }
+            Click++;
+        }
+    }
+}
