@@ -1,0 +1,7 @@
+namespace RENSATRA.QQAssistant.Core.Service
+{
+    public static class DebugService
+    {
+        public static bool IsDebuging;
+    }
+}
