@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media.Animation;
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 using System.Windows.Input;
 
 namespace RENSATRA.QQAssistant.UI.Control

@@ -17,11 +17,13 @@ namespace RENSATRA.QQAssistant.Core.Service
     {
         private static SoundPlayer player;
 
+        /// <summary>
+        /// The player reads the file when it plays, so a missing file fails only then.
+        /// </summary>
         public static void LoadSound()
         {
             string path = string.IsNullOrEmpty(Config.SoundPath) ? Path.Combine(PathService.ThemeDir, "Default", "Default.wav") : Config.SoundPath;
             player = new SoundPlayer(path);
-            player.LoadAsync();
         }
 
         public static void PlaySound()
