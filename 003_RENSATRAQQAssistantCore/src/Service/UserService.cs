@@ -161,7 +161,7 @@ namespace RENSATRA.QQAssistant.Core.Service
 
         private static string[] Ask(string page, string data)
         {
-            return WinHttpRequest.Read(InterfaceURL.Server + "/" + page, data).Split(new[] { "\r\n", "\n" }, StringSplitOptions.None);
+            return WinHttpRequest.ReadLines(InterfaceURL.Server + "/" + page, data);
         }
     }
 }

@@ -40,7 +40,7 @@ namespace RENSATRA.QQAssistant.Core.Util
             string[] reply;
             try
             {
-                reply = WinHttpRequest.Read(url.ToString(), null).Split(new[] { "\r\n", "\n" }, StringSplitOptions.None);
+                reply = WinHttpRequest.ReadLines(url.ToString(), null);
             }
             catch (Exception)
             {

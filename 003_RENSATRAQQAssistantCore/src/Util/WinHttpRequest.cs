@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -36,12 +37,15 @@ namespace RENSATRA.QQAssistant.Core.Util
             return (HttpWebResponse)request.GetResponse();
         }
 
-        public static string Read(string url, string data)
+        /// <summary>
+        /// The reply body as its lines.
+        /// </summary>
+        public static string[] ReadLines(string url, string data)
         {
             using (HttpWebResponse response = Send(url, data))
             using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
             {
-                return reader.ReadToEnd();
+                return reader.ReadToEnd().Split(new[] { "\r\n", "\n" }, StringSplitOptions.None);
             }
         }
     }
