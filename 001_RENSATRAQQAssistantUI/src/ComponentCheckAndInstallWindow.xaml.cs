@@ -90,8 +90,8 @@ namespace RENSATRA.QQAssistant.UI
                     // Blocks the worker until the installer exits, which is why this runs off the
                     // UI thread.
                     pc.WaitForExit();
-                    // These two exit codes are treated as needing a restart. Any other code falls
-                    // through and reports success.
+                    // These two exit codes are treated as needing a restart. 0, and 1638 (a newer
+                    // version is already installed), report success; any other code is a failure.
                     if (pc.ExitCode == 1641 || pc.ExitCode == 3010)
                     {
                         if (MsgBox.Show(MsgBoxType.YesNo, this, "安装 Visual C++ 2013 Redistributable 完成。\n您必须重新启动您的计算机才能正常使用本软件，是否重启？\n选择“是”立即重启计算机。\n选择“否”继续运行，但软件某些功能可能会出现问题。") == MessageBoxResult.Yes)
@@ -100,6 +100,12 @@ namespace RENSATRA.QQAssistant.UI
                             Process.Start("shutdown", "/r");
                             return;
                         }
+                    }
+                    else if (pc.ExitCode != 0 && pc.ExitCode != 1638)
+                    {
+                        MsgBox.Show(MsgBoxType.Error, this, "安装 Visual C++ 2013 Redistributable 失败（错误代码：" + pc.ExitCode + "）！软件无法正常运行！");
+                        Dr = false;
+                        return;
                     }
                     TipText = "Visual C++ 2013 Redistributable 安装成功。";
                     Thread.Sleep(300);

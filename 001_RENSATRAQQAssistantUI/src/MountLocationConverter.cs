@@ -26,18 +26,18 @@ namespace RENSATRA.QQAssistant.UI
         }
 
         /// <summary>
-        /// The parameter is ignored here: true always maps to QQRight, and anything else maps to
-        /// QQLeft.
+        /// A checked button gives the direction its parameter names. An unchecked button changes
+        /// nothing, as the button checked in its place sets the direction.
         /// </summary>
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             if (value is bool && ((bool)value))
             {
-                return DirectionEnum.QQRight;
+                return parameter.ToString() == "right" ? DirectionEnum.QQRight : DirectionEnum.QQLeft;
             }
             else
             {
-                return DirectionEnum.QQLeft;
+                return Binding.DoNothing;
             }
         }
     }

@@ -105,8 +105,11 @@ namespace RENSATRA.QQAssistant.Startup
                 return;
             }
             // These checks run before any window exists, so their message boxes have no owner.
-            // None of them returns a result to this method.
-            CheckOther();
+            // Only CheckOther returns a result: false when it has asked for shutdown.
+            if (!CheckOther())
+            {
+                return;
+            }
             CheckHost();
             CheckTime();
             CheckUpdate();
@@ -276,7 +279,7 @@ namespace RENSATRA.QQAssistant.Startup
             Shutdown();
         }
 
-        private void CheckOther()
+        private bool CheckOther()
         {
             // Treats the launch as running from an archive when the startup path contains the temp
             // path, e.g. a folder under the user's Temp directory.
@@ -286,7 +289,7 @@ namespace RENSATRA.QQAssistant.Startup
             {
                 MsgBox.Show(MsgBoxType.Error, null, "不要在压缩包中直接运行主程序文件，请解压后使用！");
                 Shutdown();
-                return;
+                return false;
             }
             // Compares drive letters only. From Windows 8 (version 6.2) on, running from the
             // system drive, e.g. "C" taken from C:\Windows\System32, gives a notice but startup
@@ -296,6 +299,7 @@ namespace RENSATRA.QQAssistant.Startup
             {
                     MsgBox.Show(MsgBoxType.Information, null, "检测到您的软件在系统盘下运行，可能会导致部分功能失效。\n若出现这种情况，请将软件文件夹移动到非系统盘下使用！");
             }
+            return true;
         }
 
         private void CheckHost()
@@ -382,7 +386,7 @@ namespace RENSATRA.QQAssistant.Startup
             // IntPtr.Zero is passed as the owner because no window exists yet. The executable file
             // name is passed twice, and the meaning of the three trailing flags is set by
             // CheckUpdateV2.
-            RENSATRANetAndConst.CheckUpdateV2(IntPtr.Zero, new StringBuilder("http://update.vendor-portal.example/CheckUpdate.php?skey=qke"),
+            RENSATRANetAndConst.CheckUpdateV2(IntPtr.Zero, new StringBuilder("https://update.vendor-portal.example/CheckUpdate.php?skey=qke"),
                             new StringBuilder(System.Windows.Forms.Application.StartupPath), new StringBuilder(Path.GetFileName(System.Windows.Forms.Application.ExecutablePath)),
                             new StringBuilder(Path.GetFileName(System.Windows.Forms.Application.ExecutablePath)), new StringBuilder(""), true, true, false);
         }
@@ -406,9 +410,14 @@ namespace RENSATRA.QQAssistant.Startup
                 BitmapImage bm = new BitmapImage();
                 bm.BeginInit();
                 // Opened read-only with FileShare.ReadWrite, so a file that another process holds
-                // open can still be loaded.
-                bm.StreamSource = new FileStream(item, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-                bm.EndInit();
+                // open can still be loaded. OnLoad reads the whole image in EndInit, so the stream
+                // can be closed right after.
+                using (FileStream fs = new FileStream(item, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                {
+                    bm.CacheOption = BitmapCacheOption.OnLoad;
+                    bm.StreamSource = fs;
+                    bm.EndInit();
+                }
                 this.Resources.Add(name, bm);
             }
             this.Resources.EndInit();

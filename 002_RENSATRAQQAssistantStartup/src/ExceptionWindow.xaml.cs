@@ -15,6 +15,7 @@ using System.Diagnostics;
 using System.Reflection;
 using System.Windows.Forms;
 using System.IO;
+using RENSATRA.QQAssistant.Core.Util;
 
 namespace RENSATRA.QQAssistant.Startup
 {
@@ -43,7 +44,7 @@ namespace RENSATRA.QQAssistant.Startup
             sb.AppendLine("==================== 以下是基本信息 ====================");
             sb.AppendLine("异常消息：" + e.Message);
             sb.AppendLine("异常源：" + e.Source);
-            sb.AppendLine("异常方法：" + e.TargetSite.ToString());
+            sb.AppendLine("异常方法：" + e.TargetSite?.ToString());
 
             sb.AppendLine("==================== 以下是堆栈信息 ====================");
             sb.AppendLine(e.StackTrace);
@@ -95,6 +96,10 @@ namespace RENSATRA.QQAssistant.Startup
                 catch
                 {
                 }
+                finally
+                {
+                    process.Dispose();
+                }
             }
             foreach (var key in dictSystemModule.Values)
             {
@@ -138,10 +143,13 @@ namespace RENSATRA.QQAssistant.Startup
                 {
                     try
                     {
-                        // Write errors are ignored, and the window stays open either way.
+                        // A write error is shown, and the window stays open either way.
                         File.WriteAllText(dlg.FileName, txt_Error.Text, Encoding.UTF8);
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        MsgBox.Show(MsgBoxType.Error, this, "日志保存失败：" + ex.Message);
+                    }
                 }
             }
             finally
