@@ -57,7 +57,7 @@ namespace RENSATRA.QQAssistant.Startup
             System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(false);
             // The AppDomain handler sees exceptions from any thread. The dispatcher handler sees
             // only UI-thread exceptions, but it can mark them handled.
-            AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(AppDocumain_UnhandledException);
+            AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(AppDomain_UnhandledException);
             Current.DispatcherUnhandledException += new DispatcherUnhandledExceptionEventHandler(Application_DispatcherUnhandledException);
             bool isNewMutex;
             // initiallyOwned is false, so the mutex is only created or opened and never acquired;
@@ -196,7 +196,7 @@ namespace RENSATRA.QQAssistant.Startup
             }
         }
 
-        private void AppDocumain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
+        private void AppDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
             // Runs for exceptions thrown on any thread and shows the report as a modal window.
             ExceptionWindow.Show((Exception)e.ExceptionObject);
