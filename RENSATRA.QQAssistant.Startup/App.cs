@@ -81,7 +81,7 @@ namespace RENSATRA.QQAssistant.Startup
             string isdebugmode = AppCfgService.GetAppConfigSetting("IsDebugMode", "False");
             if (isdebugmode == "True")
             {
-                DebugService.IsDebuging = true;
+                DebugService.IsDebugging = true;
             }
             // Arguments match case-insensitively, so "debug" or "Autorun" also count; unknown
             // arguments are ignored.
@@ -89,7 +89,7 @@ namespace RENSATRA.QQAssistant.Startup
             {
                 if ("DEBUG".Equals(s, StringComparison.OrdinalIgnoreCase))
                 {
-                    DebugService.IsDebuging = true;
+                    DebugService.IsDebugging = true;
                 }
                 if ("AUTORUN".Equals(s, StringComparison.OrdinalIgnoreCase))
                 {

@@ -31,20 +31,20 @@ namespace RENSATRA.QQAssistant.UI
             // Fires on the 16th click: the first 15 only raise Click from 0 to 15.
             if (Click >= 15)
             {
-                if (DebugService.IsDebuging)
+                if (DebugService.IsDebugging)
                 {
                     // The setting is saved before the in-memory flag changes, so the mode survives
                     // a restart.
                     RENSATRA.QQAssistant.Core.Service.AppCfgService.SetAppConfigSetting("IsDebugMode", "False");
                     RENSATRA.QQAssistant.Core.Service.AppCfgService.SaveAppConfig();
-                    RENSATRA.QQAssistant.Core.Service.DebugService.IsDebuging = false;
+                    RENSATRA.QQAssistant.Core.Service.DebugService.IsDebugging = false;
                     RENSATRA.QQAssistant.Core.Util.MsgBox.Show(RENSATRA.QQAssistant.Core.Util.MsgBoxType.OK, this, "已关闭调试模式");
                 }
                 else
                 {
                     RENSATRA.QQAssistant.Core.Service.AppCfgService.SetAppConfigSetting("IsDebugMode", "True");
                     RENSATRA.QQAssistant.Core.Service.AppCfgService.SaveAppConfig();
-                    RENSATRA.QQAssistant.Core.Service.DebugService.IsDebuging = true;
+                    RENSATRA.QQAssistant.Core.Service.DebugService.IsDebugging = true;
                     RENSATRA.QQAssistant.Core.Util.MsgBox.Show(RENSATRA.QQAssistant.Core.Util.MsgBoxType.OK, this, "已开启调试模式");
                 }
                 Click = 0;

@@ -2,6 +2,6 @@ namespace RENSATRA.QQAssistant.Core.Service
 {
     public static class DebugService
     {
-        public static bool IsDebuging;
+        public static bool IsDebugging;
     }
 }
