@@ -361,7 +361,7 @@ namespace RENSATRA.QQAssistant.Startup
 
         private void CheckTime()
         {
-            DateTime netTime = RENSATRANetAndConst.GetDatatime();
+            DateTime netTime = RENSATRANetAndConst.GetDateTime();
             // DateTime.MinValue means no network time was obtained, so the check is skipped.
             if (netTime != DateTime.MinValue)
             {

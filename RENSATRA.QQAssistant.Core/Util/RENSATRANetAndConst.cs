@@ -13,7 +13,7 @@ namespace RENSATRA.QQAssistant.Core.Util
         /// <summary>
         /// The sign-in server's time from its Date header; DateTime.MinValue when it cannot be had.
         /// </summary>
-        public static DateTime GetDatatime()
+        public static DateTime GetDateTime()
         {
             try
             {

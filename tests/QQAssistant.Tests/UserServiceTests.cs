@@ -97,9 +97,9 @@ namespace RENSATRA.QQAssistant.Tests
         {
             using (new LocalServer((path, body) => ""))
             {
-                Assert.Equal(new DateTime(2002, 1, 1, 8, 0, 0, DateTimeKind.Utc), RENSATRANetAndConst.GetDatatime().ToUniversalTime());
+                Assert.Equal(new DateTime(2002, 1, 1, 8, 0, 0, DateTimeKind.Utc), RENSATRANetAndConst.GetDateTime().ToUniversalTime());
             }
-            Assert.Equal(DateTime.MinValue, RENSATRANetAndConst.GetDatatime());
+            Assert.Equal(DateTime.MinValue, RENSATRANetAndConst.GetDateTime());
         }
     }
 }
