@@ -136,8 +136,7 @@ namespace RENSATRA.QQAssistant.Startup
             Resources.Add("License", "授权以及法律信息");
             // A dialog closed without setting DialogResult also returns false, so cancelling ends
             // startup just as a failed check does.
-            bool? check = new ComponentCheckAndInstallWindow().ShowDialog();
-            if (!check.Value)
+            if (!new ComponentCheckAndInstallWindow().ShowDialog().Value)
             {
                 Shutdown();
                 return;
@@ -294,8 +293,8 @@ namespace RENSATRA.QQAssistant.Startup
             // Compares drive letters only. From Windows 8 (version 6.2) on, running from the
             // system drive, e.g. "C" taken from C:\Windows\System32, gives a notice but startup
             // continues.
-            string s = Environment.SystemDirectory.Substring(0, 1);
-            if (startupDir.Substring(0, 1) == s && Environment.OSVersion.Version >= new Version(6, 2))
+            string systemDrive = Environment.SystemDirectory.Substring(0, 1);
+            if (startupDir.Substring(0, 1) == systemDrive && Environment.OSVersion.Version >= new Version(6, 2))
             {
                     MsgBox.Show(MsgBoxType.Information, null, "检测到您的软件在系统盘下运行，可能会导致部分功能失效。\n若出现这种情况，请将软件文件夹移动到非系统盘下使用！");
             }
@@ -311,7 +310,7 @@ namespace RENSATRA.QQAssistant.Startup
                 try
                 {
                     StringBuilder sb = new StringBuilder();
-                    bool foundVh = false;
+                    bool foundHijackedLine = false;
                     using (StreamReader sr = new StreamReader(@"C:\Windows\System32\drivers\etc\hosts", Encoding.Default))
                     {
                         while (!sr.EndOfStream)
@@ -327,7 +326,7 @@ namespace RENSATRA.QQAssistant.Startup
                                 line.ToLower().IndexOf("assistant-site.example") >= 0 ||
                                 line.ToLower().IndexOf("site-g.example") >= 0)
                             {
-                                foundVh = true;
+                                foundHijackedLine = true;
                             }
                             else
                             {
@@ -337,7 +336,7 @@ namespace RENSATRA.QQAssistant.Startup
                     }
                     // The file is rewritten only when at least one line was dropped, using the
                     // same default encoding it was read with.
-                    if (foundVh == true)
+                    if (foundHijackedLine == true)
                     {
                         MsgBox.Show(MsgBoxType.Information, null,
                             "官方检测到您的系统hosts文件被盗版、破解版软件劫持，可能导致软件无法正常运行或软件官网无法打开。\n" +
