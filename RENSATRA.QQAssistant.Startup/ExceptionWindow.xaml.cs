@@ -28,7 +28,7 @@ namespace RENSATRA.QQAssistant.Startup
         /// Default file name for the save dialog. The constructor replaces it with a time-stamped
         /// name whenever an exception is given, so only a null exception keeps it.
         /// </summary>
-        string ExceptionTime = "Q客助手错误日志.log";
+        string LogFileName = "Q客助手错误日志.log";
 
         public ExceptionWindow(Exception e)
         {
@@ -86,10 +86,9 @@ namespace RENSATRA.QQAssistant.Startup
                     foreach (ProcessModule module in process.Modules)
                     {
                         string filename = module.FileName.ToLower();
-                        string name1 = module.FileName;
                         if (!dictSystemModule.ContainsKey(filename))
                         {
-                            dictSystemModule.Add(filename, name1);
+                            dictSystemModule.Add(filename, module.FileName);
                         }
                     }
                 }
@@ -101,16 +100,16 @@ namespace RENSATRA.QQAssistant.Startup
                     process.Dispose();
                 }
             }
-            foreach (var key in dictSystemModule.Values)
+            foreach (var path in dictSystemModule.Values)
             {
-                sb.AppendLine(key);
+                sb.AppendLine(path);
             }
 
             sb.AppendLine("==================== 异常报告已结束 ====================");
 
             // The stamp is 14 digits, from the year down to the second, so reports saved in
             // different seconds get different suggested names.
-            ExceptionTime = "Q客助手错误日志_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".log";
+            LogFileName = "Q客助手错误日志_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".log";
 
             txt_Error.Text = sb.ToString();
             txt_Error.AcceptsReturn = true;
@@ -130,7 +129,7 @@ namespace RENSATRA.QQAssistant.Startup
                 AddExtension = true,
                 CheckPathExists = true,
                 DefaultExt = "log",
-                FileName = ExceptionTime,
+                FileName = LogFileName,
                 Filter = "日志文件（*.Log）|*.log",
                 InitialDirectory = Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop),
                 OverwritePrompt = true,
