@@ -23,10 +23,10 @@ namespace RENSATRA.QQAssistant.UI
         Thread InstallThread;
         bool IsDialogResult = false;
         /// <summary>
-        /// Becomes the DialogResult. It is set false when the installer file is missing or the user
-        /// chooses to restart.
+        /// Becomes the DialogResult. It is set false when the installer file is missing or fails, or
+        /// when the user chooses to restart.
         /// </summary>
-        bool Dr = true;
+        bool ContinueStartup = true;
         public ComponentCheckAndInstallWindow()
         {
             InitializeComponent();
@@ -79,32 +79,32 @@ namespace RENSATRA.QQAssistant.UI
                     if (!File.Exists(Path.Combine(PathService.ComponentDir, "vcredist_2013_12.0.30501.0_x86.exe")))
                     {
                         MsgBox.Show(MsgBoxType.Error, this, "没有找到需要安装组件的安装文件！软件无法正常运行！\n请重新下载并安装本软件。");
-                        Dr = false;
+                        ContinueStartup = false;
                         return;
                     }
 
                     TipText = "正在安装 Visual C++ 2013 Redistributable (x86) - 12.0.30501\n安装可能需要花费一些时间 ，请耐心等待。";
                     Thread.Sleep(300);
 
-                    Process pc = Process.Start(Path.Combine(PathService.ComponentDir, "vcredist_2013_12.0.30501.0_x86.exe"), "/install /quiet /norestart");
+                    Process installer = Process.Start(Path.Combine(PathService.ComponentDir, "vcredist_2013_12.0.30501.0_x86.exe"), "/install /quiet /norestart");
                     // Blocks the worker until the installer exits, which is why this runs off the
                     // UI thread.
-                    pc.WaitForExit();
+                    installer.WaitForExit();
                     // These two exit codes are treated as needing a restart. 0, and 1638 (a newer
                     // version is already installed), report success; any other code is a failure.
-                    if (pc.ExitCode == 1641 || pc.ExitCode == 3010)
+                    if (installer.ExitCode == 1641 || installer.ExitCode == 3010)
                     {
                         if (MsgBox.Show(MsgBoxType.YesNo, this, "安装 Visual C++ 2013 Redistributable 完成。\n您必须重新启动您的计算机才能正常使用本软件，是否重启？\n选择“是”立即重启计算机。\n选择“否”继续运行，但软件某些功能可能会出现问题。") == MessageBoxResult.Yes)
                         {
-                            Dr = false;
+                            ContinueStartup = false;
                             Process.Start("shutdown", "/r");
                             return;
                         }
                     }
-                    else if (pc.ExitCode != 0 && pc.ExitCode != 1638)
+                    else if (installer.ExitCode != 0 && installer.ExitCode != 1638)
                     {
-                        MsgBox.Show(MsgBoxType.Error, this, "安装 Visual C++ 2013 Redistributable 失败（错误代码：" + pc.ExitCode + "）！软件无法正常运行！");
-                        Dr = false;
+                        MsgBox.Show(MsgBoxType.Error, this, "安装 Visual C++ 2013 Redistributable 失败（错误代码：" + installer.ExitCode + "）！软件无法正常运行！");
+                        ContinueStartup = false;
                         return;
                     }
                     TipText = "Visual C++ 2013 Redistributable 安装成功。";
@@ -133,7 +133,7 @@ namespace RENSATRA.QQAssistant.UI
             }
             // Set before DialogResult so the Closing handler lets the resulting close through.
             IsDialogResult = true;
-            DialogResult = Dr;
+            DialogResult = ContinueStartup;
         }
 
         private string m_TipText = "";
