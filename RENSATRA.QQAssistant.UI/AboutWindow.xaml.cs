@@ -24,12 +24,12 @@ namespace RENSATRA.QQAssistant.UI
         /// <summary>
         /// Counts clicks on the app name. It is reset only when the toggle fires.
         /// </summary>
-        int Click;
+        int ClickCount;
 
         private void AppName_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            // Fires on the 16th click: the first 15 only raise Click from 0 to 15.
-            if (Click >= 15)
+            // Fires on the 16th click: the first 15 only raise ClickCount from 0 to 15.
+            if (ClickCount >= 15)
             {
                 if (DebugService.IsDebugging)
                 {
@@ -47,10 +47,10 @@ namespace RENSATRA.QQAssistant.UI
                     RENSATRA.QQAssistant.Core.Service.DebugService.IsDebugging = true;
                     RENSATRA.QQAssistant.Core.Util.MsgBox.Show(RENSATRA.QQAssistant.Core.Util.MsgBoxType.OK, this, "已开启调试模式");
                 }
-                Click = 0;
+                ClickCount = 0;
                 return;
             }
-            Click++;
+            ClickCount++;
         }
     }
 }
