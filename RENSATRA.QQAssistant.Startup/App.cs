@@ -36,7 +36,7 @@ namespace RENSATRA.QQAssistant.Startup
         /// Static so the named mutex stays referenced for the whole process; while it exists, later
         /// launches get isNewMutex as false.
         /// </summary>
-        private static System.Threading.Mutex mutexApp;
+        private static Mutex mutexApp;
 
         public App()
         {
@@ -171,7 +171,7 @@ namespace RENSATRA.QQAssistant.Startup
                 AppInfo.UninitAllService();
                 try
                 {
-                    System.Diagnostics.Process.Start(System.IO.Path.Combine(PathService.PluginDir, "QuitCheck.exe"), "1 " + System.Diagnostics.Process.GetCurrentProcess().Id.ToString() + " 10000");
+                    Process.Start(Path.Combine(PathService.PluginDir, "QuitCheck.exe"), "1 " + Process.GetCurrentProcess().Id.ToString() + " 10000");
                 }
                 catch
                 {
@@ -186,7 +186,7 @@ namespace RENSATRA.QQAssistant.Startup
                 // directly; otherwise Shutdown is requested.
                 if (this.Dispatcher.HasShutdownStarted || this.Dispatcher.HasShutdownFinished)
                 {
-                    System.Environment.Exit(0);
+                    Environment.Exit(0);
                 }
                 else
                 {
@@ -201,7 +201,7 @@ namespace RENSATRA.QQAssistant.Startup
             ExceptionWindow.Show((Exception)e.ExceptionObject);
         }
 
-        private void Application_DispatcherUnhandledException(object sender, System.Windows.Threading.DispatcherUnhandledExceptionEventArgs e)
+        private void Application_DispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
         {
             ExceptionWindow.Show(e.Exception);
             // Marking the exception handled keeps the dispatcher running after the report closes,
@@ -214,7 +214,7 @@ namespace RENSATRA.QQAssistant.Startup
             // Logout can be raised on a non-UI thread. The method then re-enters itself
             // synchronously on the dispatcher, so the message boxes and Shutdown run on the UI
             // thread.
-            if (Application.Current.Dispatcher.Thread != System.Threading.Thread.CurrentThread)
+            if (Application.Current.Dispatcher.Thread != Thread.CurrentThread)
             {
                 Application.Current.Dispatcher.Invoke(new Action<LoginOutCauses>(UserService_LoginOut), OutCode);
                 return;

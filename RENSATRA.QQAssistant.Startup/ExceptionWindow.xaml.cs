@@ -131,7 +131,7 @@ namespace RENSATRA.QQAssistant.Startup
                 DefaultExt = "log",
                 FileName = LogFileName,
                 Filter = "日志文件（*.Log）|*.log",
-                InitialDirectory = Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop),
+                InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Desktop),
                 OverwritePrompt = true,
                 ValidateNames = true,
                 Title = "保存路径"

@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using RENSATRA.QQAssistant.Core;
 using RENSATRA.QQAssistant.Core.Service;
+using RENSATRA.QQAssistant.Core.Util;
 
 namespace RENSATRA.QQAssistant.UI
 {
@@ -35,17 +36,17 @@ namespace RENSATRA.QQAssistant.UI
                 {
                     // The setting is saved before the in-memory flag changes, so the mode survives
                     // a restart.
-                    RENSATRA.QQAssistant.Core.Service.AppCfgService.SetAppConfigSetting("IsDebugMode", "False");
-                    RENSATRA.QQAssistant.Core.Service.AppCfgService.SaveAppConfig();
-                    RENSATRA.QQAssistant.Core.Service.DebugService.IsDebugging = false;
-                    RENSATRA.QQAssistant.Core.Util.MsgBox.Show(RENSATRA.QQAssistant.Core.Util.MsgBoxType.OK, this, "已关闭调试模式");
+                    AppCfgService.SetAppConfigSetting("IsDebugMode", "False");
+                    AppCfgService.SaveAppConfig();
+                    DebugService.IsDebugging = false;
+                    MsgBox.Show(MsgBoxType.OK, this, "已关闭调试模式");
                 }
                 else
                 {
-                    RENSATRA.QQAssistant.Core.Service.AppCfgService.SetAppConfigSetting("IsDebugMode", "True");
-                    RENSATRA.QQAssistant.Core.Service.AppCfgService.SaveAppConfig();
-                    RENSATRA.QQAssistant.Core.Service.DebugService.IsDebugging = true;
-                    RENSATRA.QQAssistant.Core.Util.MsgBox.Show(RENSATRA.QQAssistant.Core.Util.MsgBoxType.OK, this, "已开启调试模式");
+                    AppCfgService.SetAppConfigSetting("IsDebugMode", "True");
+                    AppCfgService.SaveAppConfig();
+                    DebugService.IsDebugging = true;
+                    MsgBox.Show(MsgBoxType.OK, this, "已开启调试模式");
                 }
                 ClickCount = 0;
                 return;

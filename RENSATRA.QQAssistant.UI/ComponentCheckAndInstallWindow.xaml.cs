@@ -43,7 +43,7 @@ namespace RENSATRA.QQAssistant.UI
             InstallThread.Start();
         }
 
-        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        private void Window_Closing(object sender, CancelEventArgs e)
         {
             // Closing is refused while the worker runs. The exception is the close caused by
             // setting DialogResult, which happens while the worker is still inside Invoke.
@@ -67,7 +67,7 @@ namespace RENSATRA.QQAssistant.UI
                 Thread.Sleep(100);
 
 
-                vcredist_x86 = RENSATRA.QQAssistant.Core.Util.ConfigRegistry.GetRegistryValue<string>(RENSATRA.QQAssistant.Core.Util.ConfigRegistry.RegistryRootKeyNameEnum.LOCAL_MACHINE, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{5e4b593b-ca3c-429c-bc49-b51cbf46e72a}", "DisplayVersion", "0.0.0.0");
+                vcredist_x86 = ConfigRegistry.GetRegistryValue<string>(ConfigRegistry.RegistryRootKeyNameEnum.LOCAL_MACHINE, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{5e4b593b-ca3c-429c-bc49-b51cbf46e72a}", "DisplayVersion", "0.0.0.0");
 
                 // Installs when the value does not parse or is older than the minimum. For
                 // example, "12.0.21005.1" is below "12.0.30501.0" and triggers the install.

@@ -47,9 +47,9 @@ namespace RENSATRA.QQAssistant.UI
         {
             // Clears the stored password as well as the flags. This makes IsSavePassword false,
             // and IsAutoLogin follows it.
-            RENSATRA.QQAssistant.Core.Service.UserService.Config.Password = "";
-            RENSATRA.QQAssistant.Core.Service.UserService.Config.SavePassword = false;
-            RENSATRA.QQAssistant.Core.Service.UserService.Config.AutoLogin = false;
+            UserService.Config.Password = "";
+            UserService.Config.SavePassword = false;
+            UserService.Config.AutoLogin = false;
             // Both properties are computed, so the view must be told to re-read them.
             OnPropertyChanged(nameof(IsSavePassword));
             OnPropertyChanged(nameof(IsAutoLogin));
@@ -60,7 +60,7 @@ namespace RENSATRA.QQAssistant.UI
             get
             {
                 // Reads the HKLM Run entry named "QQAssistant".
-                string value = RENSATRA.QQAssistant.Core.Util.ConfigRegistry.GetRegistryValue<string>(RENSATRA.QQAssistant.Core.Util.ConfigRegistry.RegistryRootKeyNameEnum.LOCAL_MACHINE, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", "QQAssistant", "");
+                string value = ConfigRegistry.GetRegistryValue<string>(ConfigRegistry.RegistryRootKeyNameEnum.LOCAL_MACHINE, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", "QQAssistant", "");
                 // Counts as enabled only when the entry matches exactly "<ExeFile in quotes>
                 // AUTORUN", ignoring case. An entry for another path reads as off.
                 return !string.IsNullOrEmpty(value) && ("\"" + PathService.ExeFile + "\" AUTORUN").Equals(value, StringComparison.OrdinalIgnoreCase);
@@ -72,11 +72,11 @@ namespace RENSATRA.QQAssistant.UI
                     MsgBox.Show(MsgBoxType.OK, this, "“设置开机自动启动”操作可能会被杀毒软件拦截，请您在杀毒软件弹窗中点击“允许操作”。");
                     // The exe path is quoted so a path containing spaces stays one argument.
                     // AUTORUN is passed so the program can tell a startup launch.
-                    RENSATRA.QQAssistant.Core.Util.ConfigRegistry.SetRegistryValue(RENSATRA.QQAssistant.Core.Util.ConfigRegistry.RegistryRootKeyNameEnum.LOCAL_MACHINE, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", "QQAssistant", "\"" + PathService.ExeFile + "\" AUTORUN");
+                    ConfigRegistry.SetRegistryValue(ConfigRegistry.RegistryRootKeyNameEnum.LOCAL_MACHINE, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", "QQAssistant", "\"" + PathService.ExeFile + "\" AUTORUN");
                 }
                 else
                 {
-                    RENSATRA.QQAssistant.Core.Util.ConfigRegistry.DelRegistryValue(RENSATRA.QQAssistant.Core.Util.ConfigRegistry.RegistryRootKeyNameEnum.LOCAL_MACHINE, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", "QQAssistant");
+                    ConfigRegistry.DelRegistryValue(ConfigRegistry.RegistryRootKeyNameEnum.LOCAL_MACHINE, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", "QQAssistant");
                 }
                 // Raised after the write so the check box reflects what the getter now reads back
                 // from the registry, not the value requested.
@@ -105,8 +105,8 @@ namespace RENSATRA.QQAssistant.UI
         /// </summary>
         public bool IsAutoLogin
         {
-            get { return RENSATRA.QQAssistant.Core.Service.UserService.Config.AutoLogin && this.IsSavePassword; }
-            set { if (this.IsSavePassword && value != RENSATRA.QQAssistant.Core.Service.UserService.Config.AutoLogin) { RENSATRA.QQAssistant.Core.Service.UserService.Config.AutoLogin = value; OnPropertyChanged(nameof(IsAutoLogin)); } }
+            get { return UserService.Config.AutoLogin && this.IsSavePassword; }
+            set { if (this.IsSavePassword && value != UserService.Config.AutoLogin) { UserService.Config.AutoLogin = value; OnPropertyChanged(nameof(IsAutoLogin)); } }
         }
 
         /// <summary>
@@ -115,25 +115,25 @@ namespace RENSATRA.QQAssistant.UI
         /// </summary>
         public bool IsSavePassword
         {
-            get { return RENSATRA.QQAssistant.Core.Service.UserService.Config.SavePassword && !string.IsNullOrWhiteSpace(RENSATRA.QQAssistant.Core.Service.UserService.Config.Password); }
+            get { return UserService.Config.SavePassword && !string.IsNullOrWhiteSpace(UserService.Config.Password); }
         }
 
         public bool IsEnableFastMenu
         {
-            get { return RENSATRA.QQAssistant.Core.Service.FastMenuService.Config.EnabelFastMenu; }
-            set { if (value != RENSATRA.QQAssistant.Core.Service.FastMenuService.Config.EnabelFastMenu) { RENSATRA.QQAssistant.Core.Service.FastMenuService.Config.EnabelFastMenu = value; OnPropertyChanged(nameof(IsEnableFastMenu)); } }
+            get { return FastMenuService.Config.EnabelFastMenu; }
+            set { if (value != FastMenuService.Config.EnabelFastMenu) { FastMenuService.Config.EnabelFastMenu = value; OnPropertyChanged(nameof(IsEnableFastMenu)); } }
         }
 
         public bool FastMenuIsSend
         {
-            get { return RENSATRA.QQAssistant.Core.Service.FastMenuService.Config.FastMenuIsSend; }
-            set { if (value != RENSATRA.QQAssistant.Core.Service.FastMenuService.Config.FastMenuIsSend) { RENSATRA.QQAssistant.Core.Service.FastMenuService.Config.FastMenuIsSend = value; OnPropertyChanged(nameof(FastMenuIsSend)); } }
+            get { return FastMenuService.Config.FastMenuIsSend; }
+            set { if (value != FastMenuService.Config.FastMenuIsSend) { FastMenuService.Config.FastMenuIsSend = value; OnPropertyChanged(nameof(FastMenuIsSend)); } }
         }
 
         public DirectionEnum MountLocation
         {
-            get { return RENSATRA.QQAssistant.Core.Service.BindingService.Config.MountDirection; }
-            set { if (value != RENSATRA.QQAssistant.Core.Service.BindingService.Config.MountDirection) { RENSATRA.QQAssistant.Core.Service.BindingService.Config.MountDirection = value; OnPropertyChanged(nameof(MountLocation)); } }
+            get { return BindingService.Config.MountDirection; }
+            set { if (value != BindingService.Config.MountDirection) { BindingService.Config.MountDirection = value; OnPropertyChanged(nameof(MountLocation)); } }
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
