@@ -149,11 +149,11 @@ namespace RENSATRA.QQAssistant.Core.Service
             }
             for (int i = 1; i < reply.Length; i++)
             {
-                string[] f = reply[i].Split('\t');
+                string[] fields = reply[i].Split('\t');
                 long kehuQQ;
-                if (f.Length == 5 && f[0] == "NoAccess" && long.TryParse(f[2], out kehuQQ) && NoAccess != null)
+                if (fields.Length == 5 && fields[0] == "NoAccess" && long.TryParse(fields[2], out kehuQQ) && NoAccess != null)
                 {
-                    NoAccess(f[1], kehuQQ, f[3], f[4]);
+                    NoAccess(fields[1], kehuQQ, fields[3], fields[4]);
                 }
             }
             return true;
